@@ -48,7 +48,7 @@ namespace JallaLio
 
 
             // Null bytes in the reply are dropped so they cannot break the string comparison.
-            serialPort1.DiscardNull = true;
+            try { serialPort1.DiscardNull = true; } catch (NotImplementedException) { } // not in Mono
 
 
             while (tentativi != 3)
@@ -345,7 +345,7 @@ namespace JallaLio
                         {
                             // Clears anything received before the wait so only data from the next
                             // 3 s is parsed.
-                            pp.ReadExisting();
+                            if (pp.BytesToRead > 0) { pp.ReadExisting(); } // Mono: ReadExisting waits out ReadTimeout on empty input
                             Thread.Sleep(3000);
                             bool bootmeflag = false;
                             byte[] receivedata = new byte[32];
@@ -1147,7 +1147,7 @@ namespace JallaLio
             //PACKET_TYPE_KIM_ACK_NACK = 0x80;
 
             byte[] data = new byte[7] { 0xA4,0xF8,4,(byte)(0x80 + last_frmid_rx),0,0,0 };
-            data[6] = (byte)((-1 * (0x19C + 0x04 + data[2]))&0xFF);
+            data[6] = (byte)((-1 * (0x19C + 0x04 + data[3]))&0xFF);
             port.Write(data, 0, 7);
 
         }
