@@ -24,6 +24,13 @@ namespace Tests
         }
 
         [Fact]
+        public void NoPortChosen()
+        {
+            var user = User.Run(User.Write("nowhere.fwp", "firmware"), null, "button1", "button2");
+            Assert.Equal(new[] { ": Invalid port name" }, user.Boxes);
+        }
+
+        [Fact]
         public void NoUnitAnsweringOnThePort()
         {
             using (new Port("sleep 600"))

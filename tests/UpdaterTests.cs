@@ -86,6 +86,18 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("03", "Communication error: Device don't reply to programming request\nPlease verify CAN bus connections and device jumper setting if required")]
+        [InlineData("0C", "Communication error: No reply from device")]
+        public void ABoardOnAnotherBitTimingGivesNoReply(string pcb, string box)
+        {
+            using (new Port(Programmer + " " + pcb + " 01 0 30 5 5"))
+            {
+                var user = User.Run(User.Write("deaf.can", Frames(2) + string.Format(Trailer, pcb, "01")), null, "button1", "button2");
+                Assert.Equal(box, user.Boxes.Last());
+            }
+        }
+
         [Fact]
         public void AFileForAnotherBoardIsIncompatible()
         {
