@@ -66,7 +66,7 @@ def command(line):
     elif len(words) >= 3 and words[0] == "SET" and words[1] in ("MASK", "FILTER", "BRP", "PHSEG1", "PHSEG2", "MODE"):
         if words[1] == "MODE":
             prog["mode"] = words[2]
-        elif words[1] != "MASK" and words[1] != "FILTER":
+        elif words[1] in ("BRP", "PHSEG1", "PHSEG2"):
             prog["timing"][words[1]] = int(words[2])
         own("OK")
     elif line == "ATO":

@@ -29,17 +29,23 @@ namespace Tests
         public static User Run(string file, string port, params string[] buttons)
         {
             var user = new User { file = file, port = port, clicks = new Queue<string>(buttons) };
+            Exception failure = null;
             var thread = new Thread(() =>
             {
-                user.Form = new Form1();
-                var timer = new System.Windows.Forms.Timer { Interval = 100 };
-                timer.Tick += user.Tick;
-                timer.Start();
-                Application.Run(user.Form);
-                timer.Dispose();
+                try
+                {
+                    user.Form = new Form1();
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += user.Tick;
+                    timer.Start();
+                    Application.Run(user.Form);
+                    timer.Dispose();
+                }
+                catch (Exception e) { failure = e; }
             });
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the updater did not finish");
+            Assert.Null(failure);
             return user;
         }
 
