@@ -7,9 +7,10 @@ namespace Tests
     public class LauncherTests
     {
         [Theory]
-        [InlineData("AMD64", "DPInst64.exe")]
-        [InlineData("x86", "DPInst32.exe")]
-        public void StartsTheInstallerForTheArchitecture(string architecture, string installer)
+        [InlineData("AMD64", null, "DPInst64.exe")]
+        [InlineData("x86", null, "DPInst32.exe")]
+        [InlineData("x86", "AMD64", "DPInst64.exe")] // a 32-bit process on 64-bit Windows
+        public void StartsTheInstallerForTheArchitecture(string architecture, string machine, string installer)
         {
             var stubs = Path.Combine(User.Root(), "stubs") + "/";
             var start = new ProcessStartInfo("mono", Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Action.exe") + " " + stubs)
@@ -18,6 +19,7 @@ namespace Tests
                 RedirectStandardOutput = true,
             };
             start.EnvironmentVariables["PROCESSOR_ARCHITECTURE"] = architecture;
+            if (machine != null) { start.EnvironmentVariables["PROCESSOR_ARCHITEW6432"] = machine; }
             using (var launcher = Process.Start(start))
             {
                 Assert.StartsWith(installer + " ran from ", launcher.StandardOutput.ReadToEnd());

@@ -109,6 +109,19 @@ namespace Tests
         }
 
         [Fact]
+        public void UnpluggingTheProgrammerEndsInAnErrorBox()
+        {
+            var port = new Port(Programmer + " 03 01 0");
+            User.Seeing = port.Dispose; // at the LED question
+            try
+            {
+                var user = User.Run(User.Write("unplug.can", Frames(2) + string.Format(Trailer, "03", "01")), null, "button1", "button2");
+                Assert.Equal("Communication error: Non ho ottenuto OK durante la trasmissione", user.Boxes.Last());
+            }
+            finally { User.Seeing = null; port.Dispose(); }
+        }
+
+        [Fact]
         public void NoProgrammerOnAnyPort()
         {
             var user = User.Run(User.Write("alone.can", Frames(2) + string.Format(Trailer, "03", "01")), null, "button1", "button2");

@@ -21,6 +21,8 @@ namespace Tests
     class User
     {
         public readonly List<string> Boxes = new List<string>();
+        /// <summary>Called at each box, before it is answered.</summary>
+        public static System.Action Seeing;
         public Form1 Form;
         string file, port;
         Queue<string> clicks;
@@ -42,7 +44,7 @@ namespace Tests
                     timer.Dispose();
                 }
                 catch (Exception e) { failure = e; }
-            });
+            }) { IsBackground = true };
             thread.Start();
             Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the updater did not finish");
             Assert.Null(failure);
@@ -71,6 +73,7 @@ namespace Tests
             {
                 var text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
                 Boxes.Add(dialog.Text + ": " + text);
+                Seeing?.Invoke();
                 var buttons = dialog.Controls.OfType<Button>().ToList();
                 (buttons.FirstOrDefault(b => b.DialogResult == DialogResult.Yes) ?? buttons.First()).PerformClick();
             }
@@ -123,9 +126,10 @@ namespace Tests
             while (!File.Exists(Name)) { Assert.False(socat.HasExited, "socat ended"); Thread.Sleep(50); }
         }
 
+        /// <summary>Unplugs the stand-in; the updater keeps the port it opened.</summary>
         public void Dispose()
         {
-            socat.Kill();
+            if (!socat.HasExited) { socat.Kill(); }
             socat.WaitForExit();
             File.Delete(Name);
         }

@@ -37,8 +37,8 @@ namespace JallaLio
 
         /// <summary>
         /// Sends a command ended by CR alone and accepts OK, (!)OK or RIT as the reply. It never
-        /// returns false: after three unanswered attempts it throws. I/O and argument errors retry
-        /// without using up an attempt.
+        /// returns false: after three unanswered attempts it throws. An I/O error uses up an attempt;
+        /// argument errors retry without using one.
         /// </summary>
         private bool TrasmettiBrutalmente(string command)
         {
@@ -81,6 +81,7 @@ namespace JallaLio
                 }
                 catch (IOException e)
                 {
+                    tentativi = tentativi + 1;
                     continue;
                 }
                 catch (ArgumentException e)
@@ -90,7 +91,7 @@ namespace JallaLio
 
                 tentativi = tentativi + 1;
             }
-            serialPort1.DiscardNull = false;
+            try { serialPort1.DiscardNull = false; } catch (NotImplementedException) { } // not in Mono
 
 
             throw new ApplicationException("Non ho ottenuto OK durante la trasmissione");
@@ -102,7 +103,7 @@ namespace JallaLio
         /// <summary>
         /// Sends a CR LF terminated command and waits for an exact OK line. It never returns false;
         /// after three failed attempts it throws an ApplicationException with the default message.
-        /// A non-OK reply uses up an attempt just as a timeout does.
+        /// A non-OK reply or an I/O error uses up an attempt just as a timeout does.
         /// </summary>
         private bool InviaComando(string command)
         {
@@ -151,6 +152,7 @@ namespace JallaLio
                 }
                 catch (IOException e)
                 {
+                    tentativi = tentativi + 1;
                     continue;
                 }
                 catch (ArgumentException e)
@@ -419,10 +421,11 @@ namespace JallaLio
                         // msg is always sent as 30 bytes.
                         msg[3]=26;
 
-                        using (var br = new BinaryReader(File.Open(openFileDialog1.FileName, FileMode.Open)))
+                        using (var br = new BinaryReader(File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read)))
                         {
                             while (br.BaseStream.Position < br.BaseStream.Length)
                             {
+                                Array.Clear(msg, 4, 26); // a short last chunk is padded with zeros
                                 br.Read(msg, 4, 26);
                                 if (SendKIM(pp, msg) == false) { throw new ApplicationException("Problems during programming"); }
                                 progressBar1.PerformStep();

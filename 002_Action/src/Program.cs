@@ -7,8 +7,9 @@ namespace Action
     {
         static void Main(string[] args)
         {
-            //First get the computer's 'Architecture'
-            string arch = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+            //First get the computer's 'Architecture' (a 32-bit process on 64-bit Windows finds it in
+            //PROCESSOR_ARCHITEW6432, its PROCESSOR_ARCHITECTURE being x86)
+            string arch = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432") ?? Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
 
             // Any architecture value containing "64" picks the 64-bit installer; everything else
             // gets the 32-bit one.
