@@ -69,22 +69,22 @@ namespace JallaLio
 
 
                     }
-                    catch (InvalidOperationException e1)
+                    catch (InvalidOperationException)
                     {
                     }
-                    catch (TimeoutException e)
+                    catch (TimeoutException)
                     {
                     }
 
 
 
                 }
-                catch (IOException e)
+                catch (IOException)
                 {
                     tentativi = tentativi + 1;
                     continue;
                 }
-                catch (ArgumentException e)
+                catch (ArgumentException)
                 {
                     continue;
                 }
@@ -140,22 +140,22 @@ namespace JallaLio
                         }
 
                     }
-                    catch (InvalidOperationException e1)
+                    catch (InvalidOperationException)
                     {
                     }
-                    catch (TimeoutException e)
+                    catch (TimeoutException)
                     {
                     }
 
 
 
                 }
-                catch (IOException e)
+                catch (IOException)
                 {
                     tentativi = tentativi + 1;
                     continue;
                 }
-                catch (ArgumentException e)
+                catch (ArgumentException)
                 {
                     continue;
                 }
@@ -356,7 +356,7 @@ namespace JallaLio
                             {
                                 received = pp.Read(receivedata, 0, 24);
                             }
-                            catch (TimeoutException f)
+                            catch (TimeoutException)
                             {
                             }
 
@@ -388,7 +388,7 @@ namespace JallaLio
                         {
                             received1 = pp.Read(receivedata1, 0, 12);
                         }
-                        catch (TimeoutException f1)
+                        catch (TimeoutException)
                         {
                         }
 
@@ -441,7 +441,7 @@ namespace JallaLio
                         {
                             received1 = pp.Read(receivedata1, 0, 24);
                         }
-                        catch (TimeoutException f1)
+                        catch (TimeoutException)
                         {
                         }
 
@@ -455,10 +455,10 @@ namespace JallaLio
                         pp.Close();
 
                     }
-                    catch (Exception eee)
+                    catch (Exception ex)
                     {
                         if (pp.IsOpen) { pp.Close(); }
-                        MessageBox.Show(this, eee.Message,"Error",MessageBoxButtons.OK);
+                        MessageBox.Show(this, ex.Message,"Error",MessageBoxButtons.OK);
                         return;
                     }
 
@@ -508,7 +508,7 @@ namespace JallaLio
                             continue;
                         }
                     }
-                    catch (TimeoutException f)
+                    catch (TimeoutException)
                     {
                         serialPort1.Close();
                         continue;
@@ -516,18 +516,18 @@ namespace JallaLio
 
 
                 }
-                catch (InvalidOperationException xx)
+                catch (InvalidOperationException)
                 {
                 }
-                catch (UnauthorizedAccessException yy)
+                catch (UnauthorizedAccessException)
                 {
                 }
-                catch (ArgumentException qq)
+                catch (ArgumentException)
                 {
                 }
-                catch (Exception ae)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(ae.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (serialPort1.IsOpen) { serialPort1.Close(); }
                     return;
                 }
@@ -560,7 +560,7 @@ namespace JallaLio
                 else { txpsupported = false; }
                 serialPort1.Close();
             }
-            catch (Exception g)
+            catch (Exception)
             {
                 serialPort1.Close();
                 MessageBox.Show("Problems with programmer\nPlease verify USB programmer connection", "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -630,7 +630,7 @@ namespace JallaLio
                         InviaComando("TX FF80-0000000000080000");
                         risposta = serialPort1.ReadLine();
                     }
-                    catch (Exception ee)
+                    catch (Exception)
                     {
                         throw new ApplicationException("Device don't reply to programming request\nPlease verify CAN bus connections and device jumper setting if required");
                     }
@@ -681,7 +681,7 @@ namespace JallaLio
                                 risposta = serialPort1.ReadLine();
 
                             }
-                            catch (Exception g)
+                            catch (Exception)
                             {
                                 throw new ApplicationException("Device don't reply to programming request\nPlease verify CAN bus connections and device jumper setting if required");
                             }
@@ -746,7 +746,7 @@ namespace JallaLio
                                 }
 
                             }
-                            catch (Exception g)
+                            catch (Exception)
                             {
                                 throw new ApplicationException("Device don't reply to programming request\nPlease verify CAN bus connections and device jumper setting if required then retry");
                             }
@@ -866,9 +866,9 @@ namespace JallaLio
                                 }
                             }
                         }
-                        catch (Exception gg)
+                        catch (Exception ex)
                         {
-                            MessageBox.Show(gg.Message);
+                            MessageBox.Show(ex.Message);
                             serialPort1.Close();
                             return;
                         }
@@ -956,9 +956,9 @@ namespace JallaLio
 
                             }
                         }
-                        catch (Exception rr)
+                        catch (Exception ex)
                         {
-                            MessageBox.Show(rr.Message);
+                            MessageBox.Show(ex.Message);
                             serialPort1.Close();
                             return;
                         }
@@ -970,9 +970,9 @@ namespace JallaLio
                     serialPort1.WriteLine("RESET");
 
                 }
-                catch (Exception w)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(w.Message, "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     serialPort1.Close();
                     return;
                 }
@@ -1119,9 +1119,9 @@ namespace JallaLio
 
                     }
                 }
-                catch (Exception w)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(w.Message, "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, "Communication error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     serialPort1.Close();
                     return;
 
@@ -1226,7 +1226,7 @@ namespace JallaLio
                     if (len < 1) { break; }
 
                 }
-                catch (TimeoutException e1) 
+                catch (TimeoutException) 
                 {
                     aattesa_rd--;
                     if(aattesa_rd==0){ break; }
