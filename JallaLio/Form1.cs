@@ -781,7 +781,7 @@ namespace JallaLio
                                 string pezzo1 = "";
                                 string linecode2 = "";
                                 string pezzo2 = "";
-                                string contrario = "";
+                                string ricevuto = "";
                                 char[] cc = new char[7];
                                 int numero_linea = 0;
                                 int tentativi_scrittura;
@@ -824,9 +824,9 @@ namespace JallaLio
 
                                             }
                                             serialPort1.Read(cc, 0, 7);
-                                            contrario = new string(cc);
-                                            if (contrario != pezzo1)
-                                            { throw new ApplicationException("La risposta alla prima parte del comando di scrittura ha un valore inatteso /nera atteso: " + contrario + "Ho ricevuto:" + pezzo1); }
+                                            ricevuto = new string(cc);
+                                            if (ricevuto != pezzo1)
+                                            { throw new ApplicationException("La risposta alla prima parte del comando di scrittura ha un valore inatteso /nera atteso: " + ricevuto + "Ho ricevuto:" + pezzo1); }
 
                                             serialPort1.WriteLine("TX " + linecode2);
                                             Thread.Sleep(6);
@@ -840,9 +840,9 @@ namespace JallaLio
 
                                             }
                                             serialPort1.Read(cc, 0, 7);
-                                            contrario = new string(cc);
-                                            if (contrario != pezzo2)
-                                            { throw new ApplicationException("La risposta alla seconda parte del comando di scrittura ha un valore inatteso /nera atteso: " + contrario + "Ho ricevuto:" + pezzo2); }
+                                            ricevuto = new string(cc);
+                                            if (ricevuto != pezzo2)
+                                            { throw new ApplicationException("La risposta alla seconda parte del comando di scrittura ha un valore inatteso /nera atteso: " + ricevuto + "Ho ricevuto:" + pezzo2); }
 
                                             break;
                                         }
@@ -1073,9 +1073,9 @@ namespace JallaLio
                             }
                             string dd = linextx.Split(new char[] { '-' })[1];
 
-                            int llll = dd.Length / 2;
+                            int numeroByte = dd.Length / 2;
 
-                            for (int xx = 0; xx < llll; xx++)
+                            for (int xx = 0; xx < numeroByte; xx++)
                             {
                                 // Example: lines "FF80-0102" and "FF80-FF" add 1 + 2 + 255 = 258.
                                 totale = totale + Int32.Parse(dd.Substring(xx * 2, 2), System.Globalization.NumberStyles.HexNumber);
@@ -1109,8 +1109,8 @@ namespace JallaLio
                         // The device reply must repeat "FB" and the same eight digits right after
                         // its '-'.
                         string finale = dati.Split(new char[] { '-' })[1].Substring(0,10);
-                        string perfavore = linechecksum.Split(new char[] { '-' })[1];
-                        if (perfavore != finale) 
+                        string atteso = linechecksum.Split(new char[] { '-' })[1];
+                        if (atteso != finale) 
                         { 
                             throw new ApplicationException("Checksum check failed");
                         }
@@ -1208,10 +1208,10 @@ namespace JallaLio
             byte[] data = new byte[16];
             int totale = 0;
             int totale_rd = 0;
-            int aattesa_rd = 0;
+            int attese_rd = 0;
 
             
-            aattesa_rd = len;
+            attese_rd = len;
             
             while (true)
             {
@@ -1228,8 +1228,8 @@ namespace JallaLio
                 }
                 catch (TimeoutException) 
                 {
-                    aattesa_rd--;
-                    if(aattesa_rd==0){ break; }
+                    attese_rd--;
+                    if(attese_rd==0){ break; }
                 }
 
             }
