@@ -164,7 +164,7 @@ namespace JallaLio
                 tentativi = tentativi + 1;
             }
 
-            throw (new ApplicationException());
+            throw new ApplicationException();
         }
 
         /// <summary>
@@ -234,7 +234,6 @@ namespace JallaLio
                                 if (linea.Length != 30)
                                 { throw new ApplicationException("Bad data file format"); }
 
-                                valore = 0;
                                 valore = uint.Parse(linea.Substring(8, 2), System.Globalization.NumberStyles.HexNumber);
                                 valore = valore + uint.Parse(linea.Substring(12, 2), System.Globalization.NumberStyles.HexNumber);
                                 valore = valore + uint.Parse(linea.Substring(16, 2), System.Globalization.NumberStyles.HexNumber);
@@ -410,7 +409,7 @@ namespace JallaLio
                         progressBar1.Value = 0;
                         // One step per 26-byte chunk. A trailing partial chunk gives one extra
                         // step, which the progress bar clamps at Maximum.
-                        progressBar1.Maximum = ((int)linecdata.Length / 26);
+                        progressBar1.Maximum = linecdata.Length / 26;
                         progressBar1.Step = 1;
 
                         byte[] msg = new byte[30];  // allocates 26+4
@@ -783,7 +782,6 @@ namespace JallaLio
                                 string pezzo2 = "";
                                 string ricevuto = "";
                                 char[] cc = new char[7];
-                                int numero_linea = 0;
                                 int tentativi_scrittura;
                                 int acck;
 
@@ -860,7 +858,6 @@ namespace JallaLio
                                         return;
                                     }
 
-                                    numero_linea = numero_linea + 1;
                                     progressBar1.PerformStep();
                                     progressBar1.PerformStep();
                                 }
@@ -1053,7 +1050,6 @@ namespace JallaLio
                     using (StreamReader sr = new StreamReader(openFileDialog1.FileName))
                     {
                         Int32 totale = 0;
-                        int rigaletta = 0;
 
                         progressBar1.Value = 0;
                         progressBar1.Maximum = numeroLinee;
@@ -1065,8 +1061,6 @@ namespace JallaLio
                         // byte after the '-' is added into totale for the closing check.
                         while ((linextx = sr.ReadLine()) != null)
                         {
-                            rigaletta++;
-
                             if (linextx.Substring(0, 7) == "PCBCODE")
                             {
                                 break;
@@ -1208,10 +1202,8 @@ namespace JallaLio
             byte[] data = new byte[16];
             int totale = 0;
             int totale_rd = 0;
-            int attese_rd = 0;
+            int attese_rd = len;
 
-            
-            attese_rd = len;
             
             while (true)
             {
@@ -1462,7 +1454,7 @@ namespace JallaLio
                                     // An ack counts only when its id equals the id of the frame
                                     // just sent. An ack with any other id reads as KIM_NULL, so
                                     // SendKIM resends.
-                                    if ((byte)(buffer[x + 3] & 0x0F) == (byte)frmid_counter)
+                                    if ((buffer[x + 3] & 0x0F) == frmid_counter)
                                     {
                                         return KIM_ParseResult.KIM_ACK;
                                     }
