@@ -81,8 +81,6 @@ namespace JallaLio
                 }
                 catch (IOException)
                 {
-                    tentativi = tentativi + 1;
-                    continue;
                 }
                 catch (ArgumentException)
                 {
@@ -152,8 +150,6 @@ namespace JallaLio
                 }
                 catch (IOException)
                 {
-                    tentativi = tentativi + 1;
-                    continue;
                 }
                 catch (ArgumentException)
                 {
